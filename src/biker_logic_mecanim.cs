@@ -352,7 +352,6 @@ public class biker_logic_mecanim : MonoBehaviour
             global::UnityEngine.Debug.Log(RuntimeServices.op_Addition("fals", rtfModel.gameObject.name));
             audio_.Play();
             game_con.LevelFailed();
-            global::UnityEngine.Object.Instantiate(ragDoll, _position, _rotation);
             Transform DRG_Hips = ragDoll.transform.Find("Reference/Hips");
             Transform DRG_Spine = ragDoll.transform.Find("Reference/Hips/Spine");
             Transform DRG_Head = ragDoll.transform.Find("Reference/Hips/Spine/Spine1/Spine2/Neck/Head");
@@ -375,6 +374,8 @@ public class biker_logic_mecanim : MonoBehaviour
             DRG_LeftLeg.localRotation = rot_lLeg;
             DRG_RightUpLeg.localRotation = rot_rUPLeg;
             DRG_RightLeg.localRotation = rot_rLeg;
+            // The pose goes onto the prefab first, so the clone starts in it.
+            global::UnityEngine.Object.Instantiate(ragDoll, _position, _rotation);
             ragdollLaunched = true;
             // When the ragdoll comes from a path other than the bike's crash flag, the bike is
             // marked crashed here. Its centre of mass is lowered by 0.2.
