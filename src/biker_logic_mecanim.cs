@@ -226,6 +226,9 @@ public class biker_logic_mecanim : MonoBehaviour
         {
             reverseSpeed = 0;
             myAnimator.SetFloat("reverseSpeed", reverseSpeed);
+            myAnimator.SetLayerWeight(2, 0f);
+            myAnimator.speed = 1f;
+            IK_leftLegWeight = 1;
             // localEulerAngles are in 0 to 360, so this accepts roll within ±15° and pitch within
             // ±10° of upright.
             if (bikeRideOn.transform.localEulerAngles.z <= 15 || !(bikeRideOn.transform.localEulerAngles.z < 345))
@@ -288,11 +291,15 @@ public class biker_logic_mecanim : MonoBehaviour
             if (!(bikerLeanAngle <= 0))
             {
                 bikerLeanAngle = (bikerLeanAngle -= 6 * Time.deltaTime);
+                if (!(bikerLeanAngle >= 0))
+                    bikerLeanAngle = 0;
                 myAnimator.SetFloat("lean", bikerLeanAngle);
             }
             if (!(bikerLeanAngle >= 0))
             {
                 bikerLeanAngle = (bikerLeanAngle += 6 * Time.deltaTime);
+                if (!(bikerLeanAngle <= 0))
+                    bikerLeanAngle = 0;
                 myAnimator.SetFloat("lean", bikerLeanAngle);
             }
         }
@@ -301,11 +308,15 @@ public class biker_logic_mecanim : MonoBehaviour
             if (!(bikerMoveAlong <= 0))
             {
                 bikerMoveAlong = (bikerMoveAlong -= 2 * Time.deltaTime);
+                if (!(bikerMoveAlong >= 0))
+                    bikerMoveAlong = 0;
                 myAnimator.SetFloat("moveAlong", bikerMoveAlong);
             }
             if (!(bikerMoveAlong >= 0))
             {
                 bikerMoveAlong = (bikerMoveAlong += 2 * Time.deltaTime);
+                if (!(bikerMoveAlong <= 0))
+                    bikerMoveAlong = 0;
                 myAnimator.SetFloat("moveAlong", bikerMoveAlong);
             }
         }
@@ -352,17 +363,19 @@ public class biker_logic_mecanim : MonoBehaviour
             global::UnityEngine.Debug.Log(RuntimeServices.op_Addition("fals", rtfModel.gameObject.name));
             audio_.Play();
             game_con.LevelFailed();
-            Transform DRG_Hips = ragDoll.transform.Find("Reference/Hips");
-            Transform DRG_Spine = ragDoll.transform.Find("Reference/Hips/Spine");
-            Transform DRG_Head = ragDoll.transform.Find("Reference/Hips/Spine/Spine1/Spine2/Neck/Head");
-            Transform DRG_LeftArm = ragDoll.transform.Find("Reference/Hips/Spine/Spine1/Spine2/LeftShoulder/LeftArm");
-            Transform DRG_LeftForeArm = ragDoll.transform.Find("Reference/Hips/Spine/Spine1/Spine2/LeftShoulder/LeftArm/LeftForeArm");
-            Transform DRG_RightArm = ragDoll.transform.Find("Reference/Hips/Spine/Spine1/Spine2/RightShoulder/RightArm");
-            Transform DRG_RightForeArm = ragDoll.transform.Find("Reference/Hips/Spine/Spine1/Spine2/RightShoulder/RightArm/RightForeArm");
-            Transform DRG_LeftUpLeg = ragDoll.transform.Find("Reference/Hips/LeftUpLeg");
-            Transform DRG_LeftLeg = ragDoll.transform.Find("Reference/Hips/LeftUpLeg/LeftLeg");
-            Transform DRG_RightUpLeg = ragDoll.transform.Find("Reference/Hips/RightUpLeg");
-            Transform DRG_RightLeg = ragDoll.transform.Find("Reference/Hips/RightUpLeg/RightLeg");
+            // The pose goes onto the spawned clone, so the prefab keeps its own.
+            GameObject _ragDollClone = global::UnityEngine.Object.Instantiate(ragDoll, _position, _rotation);
+            Transform DRG_Hips = _ragDollClone.transform.Find("Reference/Hips");
+            Transform DRG_Spine = _ragDollClone.transform.Find("Reference/Hips/Spine");
+            Transform DRG_Head = _ragDollClone.transform.Find("Reference/Hips/Spine/Spine1/Spine2/Neck/Head");
+            Transform DRG_LeftArm = _ragDollClone.transform.Find("Reference/Hips/Spine/Spine1/Spine2/LeftShoulder/LeftArm");
+            Transform DRG_LeftForeArm = _ragDollClone.transform.Find("Reference/Hips/Spine/Spine1/Spine2/LeftShoulder/LeftArm/LeftForeArm");
+            Transform DRG_RightArm = _ragDollClone.transform.Find("Reference/Hips/Spine/Spine1/Spine2/RightShoulder/RightArm");
+            Transform DRG_RightForeArm = _ragDollClone.transform.Find("Reference/Hips/Spine/Spine1/Spine2/RightShoulder/RightArm/RightForeArm");
+            Transform DRG_LeftUpLeg = _ragDollClone.transform.Find("Reference/Hips/LeftUpLeg");
+            Transform DRG_LeftLeg = _ragDollClone.transform.Find("Reference/Hips/LeftUpLeg/LeftLeg");
+            Transform DRG_RightUpLeg = _ragDollClone.transform.Find("Reference/Hips/RightUpLeg");
+            Transform DRG_RightLeg = _ragDollClone.transform.Find("Reference/Hips/RightUpLeg/RightLeg");
             DRG_Hips.localRotation = rot_Hips;
             DRG_Spine.localRotation = rot_Spine;
             DRG_Head.localRotation = rot_Head;
@@ -374,8 +387,6 @@ public class biker_logic_mecanim : MonoBehaviour
             DRG_LeftLeg.localRotation = rot_lLeg;
             DRG_RightUpLeg.localRotation = rot_rUPLeg;
             DRG_RightLeg.localRotation = rot_rLeg;
-            // The pose goes onto the prefab first, so the clone starts in it.
-            global::UnityEngine.Object.Instantiate(ragDoll, _position, _rotation);
             ragdollLaunched = true;
             // When the ragdoll comes from a path other than the bike's crash flag, the bike is
             // marked crashed here. Its centre of mass is lowered by 0.2.

@@ -20,7 +20,8 @@ public class JobTests
 
     private static GameObject[] Clones() => GameObject.SceneObjects.Where(g => g.name == "Civilian_Father(Clone)").ToArray();
 
-    // Turns the rider's bones as its animation would, crashes the bike and checks the clone's pose.
+    // Turns the rider's bones as its animation would, crashes the bike and checks the clone's pose; the
+    // prefab keeps its own.
     private static void CrashInPose(BikeScene s, float angle)
     {
         foreach (string path in CopiedBones)
@@ -31,6 +32,7 @@ public class JobTests
         Assert.Equal(s.rider.transform.position, clone.transform.position);
         foreach (string path in CopiedBones)
             Assert.Equal(s.rider.transform.Find(path).localRotation, clone.transform.Find(path).localRotation);
+        Assert.Equal(Quaternion.identity, s.rider.ragDoll.transform.Find("Reference/Hips").localRotation);
     }
 
     private static bool BodyShown(BikeScene s) =>
@@ -124,6 +126,12 @@ public class JobTests
         Frames(s, 1);
         Assert.Equal((0f, 0f, 1f), (s.animator.GetFloat("reverseSpeed"), s.animator.GetLayerWeight(2), s.animator.speed));
         Assert.Equal((1f, 1f), (s.animator.GetIKPositionWeight(AvatarIKGoal.RightFoot), s.animator.GetIKPositionWeight(AvatarIKGoal.LeftFoot)));
+        // Reverse let go while still slow: the rider leaves the reverse pose.
+        s.bikeBody.velocity = new Vector3(0, 0, -1.5f / 3.6f);
+        Frames(s, 1);
+        s.hub.Vertical = 0;
+        Frames(s, 1);
+        Assert.Equal((0f, 1f, 1f), (s.animator.GetLayerWeight(2), s.animator.speed, s.animator.GetIKPositionWeight(AvatarIKGoal.LeftFoot)));
     }
 
     [Fact]
