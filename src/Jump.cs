@@ -23,13 +23,13 @@ public class Jump : MonoBehaviour
 		// Checks run green, then yellow, then red, so only the first active rider jumps; if none
 		// is active, nothing happens.
 		if (Biker_Green.gameObject.activeInHierarchy) {
-			Biker_Green.aaaa ();
+			Biker_Green.Jump ();
 			Debug.Log (Biker_Green + "Green");				
 		} else if (Biker_Yellow.gameObject.activeInHierarchy) {
-			Biker_Yellow.aaaa ();
+			Biker_Yellow.Jump ();
 			Debug.Log (Biker_Yellow + "Yellow");
 		} else if (Biker_Red.gameObject.activeInHierarchy) {
-			Biker_Red.aaaa ();
+			Biker_Red.Jump ();
 			Debug.Log (Biker_Red + "Red");
 		}
 	}

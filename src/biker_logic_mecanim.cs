@@ -202,13 +202,13 @@ public class biker_logic_mecanim : MonoBehaviour
         // clears ragdollLaunched so a later crash can spawn a new ragdoll.
         if (outsideControls.restartBike)
         {
-            GameObject fsrObj = GameObject.Find("Civilian_Father(Clone)");
-            global::UnityEngine.Object.Destroy(fsrObj);
-            Transform rtfModel = transform.Find("Reference/Hips");
-            rtfModel.gameObject.SetActive(true);
+            GameObject ragDollClone = GameObject.Find("Civilian_Father(Clone)");
+            Destroy(ragDollClone);
+            Transform Hips = transform.Find("Reference/Hips");
+            Hips.gameObject.SetActive(true);
             ragdollLaunched = false;
-            Transform audioChase = transform.Find("Model_Father");
-            audioChase.transform.gameObject.SetActive(true);
+            Transform riderModel = transform.Find("Model_Father");
+            riderModel.transform.gameObject.SetActive(true);
         }
         bikerComeback();
         // A crash is only reacted to when the ridden bike is named "rigid_bike".
@@ -352,30 +352,29 @@ public class biker_logic_mecanim : MonoBehaviour
             Quaternion rot_lLeg = LeftLeg.transform.localRotation;
             Quaternion rot_rUPLeg = RightUpLeg.transform.localRotation;
             Quaternion rot_rLeg = RightLeg.transform.localRotation;
-            Transform rtfModel = transform.Find("Reference/Hips");
             // Position and rotation are taken from this object, so the ragdoll spawns at the
             // rider's root.
             Vector3 _position = transform.position;
             Quaternion _rotation = transform.rotation;
-            rtfModel.gameObject.SetActive(false);
-            Transform _newObject = transform.Find("Model_Father");
-            _newObject.transform.gameObject.SetActive(false);
-            global::UnityEngine.Debug.Log(RuntimeServices.op_Addition("fals", rtfModel.gameObject.name));
+            Hips.gameObject.SetActive(false);
+            Transform riderModel = transform.Find("Model_Father");
+            riderModel.transform.gameObject.SetActive(false);
+            Debug.Log(RuntimeServices.op_Addition("fals", Hips.gameObject.name));
             audio_.Play();
             game_con.LevelFailed();
             // The pose goes onto the spawned clone, so the prefab keeps its own.
-            GameObject _ragDollClone = global::UnityEngine.Object.Instantiate(ragDoll, _position, _rotation);
-            Transform DRG_Hips = _ragDollClone.transform.Find("Reference/Hips");
-            Transform DRG_Spine = _ragDollClone.transform.Find("Reference/Hips/Spine");
-            Transform DRG_Head = _ragDollClone.transform.Find("Reference/Hips/Spine/Spine1/Spine2/Neck/Head");
-            Transform DRG_LeftArm = _ragDollClone.transform.Find("Reference/Hips/Spine/Spine1/Spine2/LeftShoulder/LeftArm");
-            Transform DRG_LeftForeArm = _ragDollClone.transform.Find("Reference/Hips/Spine/Spine1/Spine2/LeftShoulder/LeftArm/LeftForeArm");
-            Transform DRG_RightArm = _ragDollClone.transform.Find("Reference/Hips/Spine/Spine1/Spine2/RightShoulder/RightArm");
-            Transform DRG_RightForeArm = _ragDollClone.transform.Find("Reference/Hips/Spine/Spine1/Spine2/RightShoulder/RightArm/RightForeArm");
-            Transform DRG_LeftUpLeg = _ragDollClone.transform.Find("Reference/Hips/LeftUpLeg");
-            Transform DRG_LeftLeg = _ragDollClone.transform.Find("Reference/Hips/LeftUpLeg/LeftLeg");
-            Transform DRG_RightUpLeg = _ragDollClone.transform.Find("Reference/Hips/RightUpLeg");
-            Transform DRG_RightLeg = _ragDollClone.transform.Find("Reference/Hips/RightUpLeg/RightLeg");
+            GameObject ragDollClone = Instantiate(ragDoll, _position, _rotation);
+            Transform DRG_Hips = ragDollClone.transform.Find("Reference/Hips");
+            Transform DRG_Spine = ragDollClone.transform.Find("Reference/Hips/Spine");
+            Transform DRG_Head = ragDollClone.transform.Find("Reference/Hips/Spine/Spine1/Spine2/Neck/Head");
+            Transform DRG_LeftArm = ragDollClone.transform.Find("Reference/Hips/Spine/Spine1/Spine2/LeftShoulder/LeftArm");
+            Transform DRG_LeftForeArm = ragDollClone.transform.Find("Reference/Hips/Spine/Spine1/Spine2/LeftShoulder/LeftArm/LeftForeArm");
+            Transform DRG_RightArm = ragDollClone.transform.Find("Reference/Hips/Spine/Spine1/Spine2/RightShoulder/RightArm");
+            Transform DRG_RightForeArm = ragDollClone.transform.Find("Reference/Hips/Spine/Spine1/Spine2/RightShoulder/RightArm/RightForeArm");
+            Transform DRG_LeftUpLeg = ragDollClone.transform.Find("Reference/Hips/LeftUpLeg");
+            Transform DRG_LeftLeg = ragDollClone.transform.Find("Reference/Hips/LeftUpLeg/LeftLeg");
+            Transform DRG_RightUpLeg = ragDollClone.transform.Find("Reference/Hips/RightUpLeg");
+            Transform DRG_RightLeg = ragDollClone.transform.Find("Reference/Hips/RightUpLeg/RightLeg");
             DRG_Hips.localRotation = rot_Hips;
             DRG_Spine.localRotation = rot_Spine;
             DRG_Head.localRotation = rot_Head;
