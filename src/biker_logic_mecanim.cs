@@ -89,15 +89,15 @@ public class biker_logic_mecanim : MonoBehaviour
     {
         if (IK_rightHandTarget != null)
         {
-            myAnimator.SetIKPositionWeight(AvatarIKGoal.RightHand, (float)IK_rightWeight);
-            myAnimator.SetIKRotationWeight(AvatarIKGoal.RightHand, (float)IK_rightWeight);
+            myAnimator.SetIKPositionWeight(AvatarIKGoal.RightHand, IK_rightWeight);
+            myAnimator.SetIKRotationWeight(AvatarIKGoal.RightHand, IK_rightWeight);
             myAnimator.SetIKPosition(AvatarIKGoal.RightHand, IK_rightHandTarget.position);
             myAnimator.SetIKRotation(AvatarIKGoal.RightHand, IK_rightHandTarget.rotation);
         }
         if (IK_leftHandTarget != null)
         {
-            myAnimator.SetIKPositionWeight(AvatarIKGoal.LeftHand, (float)IK_leftWeight);
-            myAnimator.SetIKRotationWeight(AvatarIKGoal.LeftHand, (float)IK_leftWeight);
+            myAnimator.SetIKPositionWeight(AvatarIKGoal.LeftHand, IK_leftWeight);
+            myAnimator.SetIKRotationWeight(AvatarIKGoal.LeftHand, IK_leftWeight);
             myAnimator.SetIKPosition(AvatarIKGoal.LeftHand, IK_leftHandTarget.position);
             myAnimator.SetIKRotation(AvatarIKGoal.LeftHand, IK_leftHandTarget.rotation);
         }
@@ -110,8 +110,8 @@ public class biker_logic_mecanim : MonoBehaviour
         }
         if (IK_leftLegTarget != null)
         {
-            myAnimator.SetIKPositionWeight(AvatarIKGoal.LeftFoot, (float)IK_leftLegWeight);
-            myAnimator.SetIKRotationWeight(AvatarIKGoal.LeftFoot, (float)IK_leftLegWeight);
+            myAnimator.SetIKPositionWeight(AvatarIKGoal.LeftFoot, IK_leftLegWeight);
+            myAnimator.SetIKRotationWeight(AvatarIKGoal.LeftFoot, IK_leftLegWeight);
             myAnimator.SetIKPosition(AvatarIKGoal.LeftFoot, IK_leftLegTarget.position);
             myAnimator.SetIKRotation(AvatarIKGoal.LeftFoot, IK_leftLegTarget.rotation);
         }
@@ -127,13 +127,11 @@ public class biker_logic_mecanim : MonoBehaviour
         if (fakeCharPhysJoint)
         {
             // Only pitch and yaw are copied from the joint. The rider keeps its own roll.
-            float jointX = fakeCharPhysJoint.localEulerAngles.x;
             Vector3 angles = transform.localEulerAngles;
-            angles.x = jointX;
+            angles.x = fakeCharPhysJoint.localEulerAngles.x;
             transform.localEulerAngles = angles;
-            float jointY = fakeCharPhysJoint.localEulerAngles.y;
             angles = transform.localEulerAngles;
-            angles.y = jointY;
+            angles.y = fakeCharPhysJoint.localEulerAngles.y;
             transform.localEulerAngles = angles;
         }
         else
@@ -142,28 +140,28 @@ public class biker_logic_mecanim : MonoBehaviour
         {
             // Lean moves toward the steering input at 8 units per second and is clamped so it
             // never passes the input. At 60 fps one step is about 0.13.
-            bikerLeanAngle = (bikerLeanAngle -= 8 * Time.deltaTime);
+            bikerLeanAngle -= 8 * Time.deltaTime;
             if (!(bikerLeanAngle >= outsideControls.Horizontal))
                 bikerLeanAngle = outsideControls.Horizontal;
             myAnimator.SetFloat("lean", bikerLeanAngle);
         }
         if (!(outsideControls.Horizontal <= 0) && !(bikerLeanAngle >= 1f))
         {
-            bikerLeanAngle = (bikerLeanAngle += 8 * Time.deltaTime);
+            bikerLeanAngle += 8 * Time.deltaTime;
             if (!(bikerLeanAngle <= outsideControls.Horizontal))
                 bikerLeanAngle = outsideControls.Horizontal;
             myAnimator.SetFloat("lean", bikerLeanAngle);
         }
         if (!(outsideControls.Vertical <= 0) && !(bikerMoveAlong >= 1f))
         {
-            bikerMoveAlong = (bikerMoveAlong += 3 * Time.deltaTime);
+            bikerMoveAlong += 3 * Time.deltaTime;
             if (!(bikerMoveAlong <= outsideControls.Vertical))
                 bikerMoveAlong = outsideControls.Vertical;
             myAnimator.SetFloat("moveAlong", bikerMoveAlong);
         }
         if (!(outsideControls.Vertical >= 0) && !(bikerMoveAlong <= -1f))
         {
-            bikerMoveAlong = (bikerMoveAlong -= 3 * Time.deltaTime);
+            bikerMoveAlong -= 3 * Time.deltaTime;
             if (!(bikerMoveAlong >= outsideControls.Vertical))
                 bikerMoveAlong = outsideControls.Vertical;
             myAnimator.SetFloat("moveAlong", bikerMoveAlong);
@@ -172,28 +170,28 @@ public class biker_logic_mecanim : MonoBehaviour
         // the same frame.
         if (!(outsideControls.HorizontalMassShift >= 0) && !(bikerLeanAngle <= -1f))
         {
-            bikerLeanAngle = (bikerLeanAngle -= 6 * Time.deltaTime);
+            bikerLeanAngle -= 6 * Time.deltaTime;
             if (!(bikerLeanAngle >= outsideControls.HorizontalMassShift))
                 bikerLeanAngle = outsideControls.HorizontalMassShift;
             myAnimator.SetFloat("lean", bikerLeanAngle);
         }
         if (!(outsideControls.HorizontalMassShift <= 0) && !(bikerLeanAngle >= 1f))
         {
-            bikerLeanAngle = (bikerLeanAngle += 6 * Time.deltaTime);
+            bikerLeanAngle += 6 * Time.deltaTime;
             if (!(bikerLeanAngle <= outsideControls.HorizontalMassShift))
                 bikerLeanAngle = outsideControls.HorizontalMassShift;
             myAnimator.SetFloat("lean", bikerLeanAngle);
         }
         if (!(outsideControls.VerticalMassShift <= 0) && !(bikerMoveAlong >= 1f))
         {
-            bikerMoveAlong = (bikerMoveAlong += 3 * Time.deltaTime);
+            bikerMoveAlong += 3 * Time.deltaTime;
             if (!(bikerMoveAlong <= outsideControls.VerticalMassShift))
                 bikerMoveAlong = outsideControls.VerticalMassShift;
             myAnimator.SetFloat("moveAlong", bikerMoveAlong);
         }
         if (!(outsideControls.VerticalMassShift >= 0) && !(bikerMoveAlong <= -1f))
         {
-            bikerMoveAlong = (bikerMoveAlong -= 3 * Time.deltaTime);
+            bikerMoveAlong -= 3 * Time.deltaTime;
             if (!(bikerMoveAlong >= outsideControls.VerticalMassShift))
                 bikerMoveAlong = outsideControls.VerticalMassShift;
             myAnimator.SetFloat("moveAlong", bikerMoveAlong);
@@ -290,14 +288,14 @@ public class biker_logic_mecanim : MonoBehaviour
         {
             if (!(bikerLeanAngle <= 0))
             {
-                bikerLeanAngle = (bikerLeanAngle -= 6 * Time.deltaTime);
+                bikerLeanAngle -= 6 * Time.deltaTime;
                 if (!(bikerLeanAngle >= 0))
                     bikerLeanAngle = 0;
                 myAnimator.SetFloat("lean", bikerLeanAngle);
             }
             if (!(bikerLeanAngle >= 0))
             {
-                bikerLeanAngle = (bikerLeanAngle += 6 * Time.deltaTime);
+                bikerLeanAngle += 6 * Time.deltaTime;
                 if (!(bikerLeanAngle <= 0))
                     bikerLeanAngle = 0;
                 myAnimator.SetFloat("lean", bikerLeanAngle);
@@ -307,14 +305,14 @@ public class biker_logic_mecanim : MonoBehaviour
         {
             if (!(bikerMoveAlong <= 0))
             {
-                bikerMoveAlong = (bikerMoveAlong -= 2 * Time.deltaTime);
+                bikerMoveAlong -= 2 * Time.deltaTime;
                 if (!(bikerMoveAlong >= 0))
                     bikerMoveAlong = 0;
                 myAnimator.SetFloat("moveAlong", bikerMoveAlong);
             }
             if (!(bikerMoveAlong >= 0))
             {
-                bikerMoveAlong = (bikerMoveAlong += 2 * Time.deltaTime);
+                bikerMoveAlong += 2 * Time.deltaTime;
                 if (!(bikerMoveAlong <= 0))
                     bikerMoveAlong = 0;
                 myAnimator.SetFloat("moveAlong", bikerMoveAlong);
@@ -392,8 +390,7 @@ public class biker_logic_mecanim : MonoBehaviour
             if ((bikeRideOn.transform.name == "rigid_bike") && !bikeStatusCrashed.crashed)
             {
                 bikeStatusCrashed.crashed = true;
-                GameObject _rigidBik = bikeStatusCrashed.GetComponent<Rigidbody>().gameObject;
-                ((Rigidbody)_rigidBik.GetComponent(typeof(Rigidbody))).centerOfMass = new Vector3(0, -0.2f, 0);
+                bikeStatusCrashed.GetComponent<Rigidbody>().centerOfMass = new Vector3(0, -0.2f, 0);
             }
         }
     }
