@@ -13,7 +13,7 @@ public class biker_logic_mecanim : MonoBehaviour
 
     /// <summary>
     /// Hand and left-foot weights are ints used only as 0 or 1. The right foot is a float so it can
-    /// ramp back in at 211.
+    /// ramp back in above 5 km/h.
     /// </summary>
     private int IK_rightWeight = 1;
 
@@ -219,7 +219,7 @@ public class biker_logic_mecanim : MonoBehaviour
         else
             lookPoint = camPoint;
         // Speed is velocity times 3.6 (m/s to km/h), rounded to one decimal. For example, 1.5 m/s
-        // gives 5.4 km/h, which is above the 5 km/h cutoff used here and at 214 and 228.
+        // gives 5.4 km/h, which is above the 5 km/h cutoff used here and in the two checks below.
         if (!(Mathf.Round(bikeRideOn.GetComponent<Rigidbody>().velocity.magnitude * 3.6f * 10) * 0.1f > 5) && !bicycle_code.isReverseOn)
         {
             reverseSpeed = 0;
@@ -247,7 +247,7 @@ public class biker_logic_mecanim : MonoBehaviour
                 IK_rightLegWeight += 0.01f;
         }
         // When reversing slowly, layer 2 takes over and foot IK is dropped. _layerWeight is always
-        // 0 in this branch, because 204 runs only when reverse is off.
+        // 0 in this branch, because it is set only when reverse is off.
         if (!(Mathf.Round(bikeRideOn.GetComponent<Rigidbody>().velocity.magnitude * 3.6f * 10) * 0.1f > 5) && bicycle_code.isReverseOn)
         {
             myAnimator.SetLayerWeight(3, _layerWeight);
